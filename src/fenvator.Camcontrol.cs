@@ -19,12 +19,7 @@ public class CompilerPlugin : Rhino.PlugIns.PlugIn
   }
   protected override LoadReturnCode OnLoad(ref string errorMessage)
   {
-    LoadReturnCode rc = base.OnLoad(ref errorMessage);
-    string warnings = "";
-    if (!string.IsNullOrWhiteSpace(warnings))
-      RhinoApp.WriteLine(warnings);
-
-    return rc;
+    return base.OnLoad(ref errorMessage);
   }
 }
 [Rhino.Commands.CommandStyle(Rhino.Commands.Style.ScriptRunner)]
